@@ -20,7 +20,7 @@ namespace UnityEngine
             float halfHeight = Mathf.Tan(_FieldOfView * Mathf.Deg2Rad / 2f) * p.z;
             float halfWidth = halfHeight * pixelWidth / pixelHeight;
             var local = new Vector3((2f * p.x / pixelWidth - 1f) * halfWidth, (2f * p.y / pixelHeight - 1f) * halfHeight, p.z);
-            return transform.position + transform.rotation * local;
+            return transform.localToWorldMatrix.MultiplyPoint(local);
         }
     }
 

@@ -281,7 +281,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
+            Time.elapsed += deltaTime;
             var running = new List<Component>();
             foreach (GameObject root in roots.ToArray())
                 Collect(root, running);
@@ -302,7 +302,7 @@ namespace UnityEngine
         {
             roots.Clear();
             doomed.Clear();
-            Time.time = 0f;
+            Time.elapsed = 0d;
             Input.held.Clear();
             Input.EndFrame();
             Application.quitAsked = false;

@@ -7,7 +7,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
+        internal static double elapsed;
+        public static float time => (float)elapsed;
     }
 
     public static class Random
