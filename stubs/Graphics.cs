@@ -213,20 +213,20 @@ namespace UnityEngine
     /// <summary>Plays its clip from when it is enabled (as playOnAwake) or played, advancing with Time.</summary>
     public class AudioSource : Behaviour
     {
-        float _Start = float.NaN;
+        double _Start = double.NaN;
 
         /// <summary>Host only.</summary>
         public AudioClip clip { get; set; }
 
         /// <summary>Host only.</summary>
-        public void Play() => _Start = Time.time;
+        public void Play() => _Start = Time.elapsed;
 
         void OnEnable() => Play();
 
         /// <summary>The newest samples of the channel played up to now, zeros outside the clip.</summary>
         public void GetOutputData(float[] samples, int channel)
         {
-            int now = float.IsNaN(_Start) || clip == null ? int.MinValue / 2 : (int)((Time.time - _Start) * clip.frequency);
+            int now = double.IsNaN(_Start) || clip == null ? int.MinValue / 2 : (int)((Time.elapsed - _Start) * clip.frequency + 1e-6);
             for (int i = 0; i < samples.Length; ++i)
                 samples[i] = clip == null ? 0f : clip.Sample(now - samples.Length + 1 + i, channel);
         }
