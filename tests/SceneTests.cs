@@ -165,7 +165,7 @@ public class SceneTests
     {
         Show show = Rig.RunTo("Title", new Color32(64, 32, 16, 255));
         var title = (Title)show.Scene("Title");
-        title.Tex = Rig.Solid(new Color32(255, 0, 0, 255));
+        title.Tex = Rig.Solid(new Color32(130, 0, 0, 255));
         Rig.Frames(12);
         Assert.All(Rig.Live(title.Part), p => Assert.Equal(new Color32(128, 64, 32, 255), p.startColor));
         title.Tex = Rig.Solid(new Color32(127, 0, 0, 255));
