@@ -62,7 +62,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.WriteLine(message);
     }
 
-    public enum HideFlags { None, DontSave = 52 }
+    public enum HideFlags { DontSave = 52 }
     public enum ForceMode { VelocityChange = 2 }
     public enum TextureFormat { RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 }
