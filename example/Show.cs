@@ -33,12 +33,13 @@ public class Show
     /// <summary>Objects are built inactive, so that no Awake runs before the fields are set.</summary>
     static GameObject Make(string name, Transform parent, params Type[] components)
     {
-        var go = new GameObject(name, components.Where(t => t == typeof(RectTransform)).ToArray());
+        bool IsTransform(Type type) => typeof(Transform).IsAssignableFrom(type);
+        var go = new GameObject(name, components.Where(IsTransform).ToArray());
         if (parent == null)
             go.SetActive(false);
         else
             go.transform.SetParent(parent);
-        foreach (Type type in components.Where(t => t != typeof(RectTransform)))
+        foreach (Type type in components.Where(t => !IsTransform(t)))
             go.AddComponent(type);
         return go;
     }
