@@ -125,10 +125,10 @@ public class Show
                     "Wheel" => wheel,
                     "CC2018" => cc2018.gameObject,
                     "RenderTex" => credits,
-                    "LogoTex" => show.Image("logo.png"),
-                    "Tex" => show.Image("title.png"),
-                    "WheelTex" => show.Image("wheel.png"),
-                    "CreditsTex" => show.Image("credits.png"),
+                    "LogoTex" => Image(show.Asset("logo.png")),
+                    "Tex" => Image(show.Asset("title.png")),
+                    "WheelTex" => Image(show.Asset("wheel.png")),
+                    "CreditsTex" => Image(show.Asset("credits.png")),
                     _ => field.GetValue(scene)
                 });
         }
@@ -161,11 +161,11 @@ public class Show
     string Asset(string path) => _Assets == null ? null : Path.Combine(_Assets, path);
 
     /// <summary>A PNG, or a blank placeholder when it is missing.</summary>
-    Texture2D Image(string path)
+    static Texture2D Image(string file)
     {
-        if (!File.Exists(Asset(path)))
+        if (!File.Exists(file))
             return new Texture2D(16, 16, TextureFormat.RGBA32, false);
-        ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(Asset(path)), ColorComponents.RedGreenBlueAlpha);
+        ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha);
         var texture = new Texture2D(image.Width, image.Height, TextureFormat.RGBA32, false);
         var pixels = new Color32[image.Width * image.Height];
         for (int i = 0; i < pixels.Length; ++i)
@@ -183,7 +183,7 @@ public class Show
     {
         string folder = Asset(Path.Combine("video", scene));
         string[] frames = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.png").OrderBy(f => f, StringComparer.Ordinal).ToArray() : new string[0];
-        return frames.Length == 0 ? null : new VideoClip(frames.Select(f => Image(Path.GetRelativePath(_Assets, f))).ToArray(), 25f);
+        return frames.Length == 0 ? null : new VideoClip(frames.Select(Image).ToArray(), 25f);
     }
 
     /// <summary>A WAV file, or silence when it is missing.</summary>

@@ -219,24 +219,17 @@ namespace UnityEngine
 
         internal Quaternion rotation => parentTransform is null ? localRotation : parentTransform.rotation * localRotation;
 
+        /// <summary>A world point in this transform's own space.</summary>
         Vector3 InverseTransformPoint(Vector3 world)
         {
-            Vector3 p = Quaternion.Inverse(localRotation) * (world - localPosition);
+            Vector3 p = Quaternion.Inverse(localRotation) * ((parentTransform is null ? world : parentTransform.InverseTransformPoint(world)) - localPosition);
             return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
         }
 
         public Vector3 position
         {
             get => parentTransform is null ? localPosition : parentTransform.localToWorldMatrix.MultiplyPoint(localPosition);
-            set
-            {
-                var chain = new List<Transform>();
-                for (Transform t = parentTransform; t is not null; t = t.parentTransform)
-                    chain.Insert(0, t);
-                foreach (Transform t in chain)
-                    value = t.InverseTransformPoint(value);
-                localPosition = value;
-            }
+            set => localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value);
         }
 
         /// <summary>Turns by Euler angles in local space.</summary>
