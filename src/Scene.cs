@@ -41,7 +41,7 @@ public class Scene : MonoBehaviour
             _Player.targetTexture = Demo.Get().GetVideoTexture();
         }
     }
-    void OnDisable()
+    protected virtual void OnDisable()
     {
         if (Clip != null)
         {

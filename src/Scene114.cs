@@ -22,9 +22,10 @@ public class Scene114 : Scene
     Wheel.gameObject.SetActive( true );
   }
   
-  private void OnDisable()
+  protected override void OnDisable()
   {
     Wheel.gameObject.SetActive( false );
+    base.OnDisable();
   }
 
   void Update()

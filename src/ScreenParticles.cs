@@ -26,13 +26,14 @@ public class ScreenParticles : Scene
     CC2018.SetActive( true );
   }
   
-  private void OnDisable()
+  protected override void OnDisable()
   {
     // Unity's bool check is false once CC2018 is destroyed, so teardown order does not matter.
     if ( CC2018 )
     {
       CC2018.SetActive( false );
     }
+    base.OnDisable();
   }
   void Update()
   {

@@ -182,7 +182,7 @@ public class UnityHelpers
 		start.Arguments = parameters;
 		start.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 
-		Process p = Process.Start(start);
+		using Process p = Process.Start(start);
 		// Blocks the calling thread until the program exits.
 		p.WaitForExit();
 	}
@@ -203,7 +203,7 @@ public class UnityHelpers
 		start.UseShellExecute = false;
 		start.CreateNoWindow = true;
 
-		Process p = Process.Start(start);
+		using Process p = Process.Start(start);
 		// Read stdout fully before waiting. A child that fills the pipe buffer would otherwise
 		// block, and both processes would hang.
 		string stdout = p.StandardOutput.ReadToEnd();

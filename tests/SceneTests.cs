@@ -10,15 +10,18 @@ public class SceneTests
 {
     static readonly Color32 Grey = new Color32(128, 128, 128, 255);
 
-    [Fact]
-    public void ASceneWithAClipPlaysItIntoTheVideoTextureWhileItRuns()
+    [Theory]
+    [InlineData("Scene107")]
+    [InlineData("Scene114")]
+    [InlineData("ScreenParticles")]
+    public void ASceneWithAClipPlaysItIntoTheVideoTextureWhileItRuns(string name)
     {
-        Show show = Rig.RunTo("Scene107", Grey, clipFrames: 10);
+        Show show = Rig.RunTo(name, Grey, clipFrames: 10);
         var player = show.Demo.GetComponent<VideoPlayer>();
-        Assert.Same(show.Scene("Scene107").GetPlayer(), player);
+        Assert.Same(show.Scene(name).GetPlayer(), player);
         Assert.Same(show.Demo.GetVideoTexture(), player.targetTexture);
         Rig.Frames(12);
-        Assert.NotSame(show.Scene("Scene107"), show.Demo.GetScene());
+        Assert.NotSame(show.Scene(name), show.Demo.GetScene());
         Assert.Null(show.Demo.GetComponent<VideoPlayer>());
     }
 
