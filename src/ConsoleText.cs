@@ -50,8 +50,8 @@ public class ConsoleText : MonoBehaviour
         // within one second.
         if (_Timer >= _CharTimer * _Text.Length + _DelayTimer)
         {
-            float i = (_Timer - (_CharTimer * _Text.Length + _DelayTimer));
-            size = (int)(_Text.Length * (1f - i));
+            float eraseTime = (_Timer - (_CharTimer * _Text.Length + _DelayTimer));
+            size = (int)(_Text.Length * (1f - eraseTime));
         }
 
         // Keeps Substring from getting a negative length while erasing.
